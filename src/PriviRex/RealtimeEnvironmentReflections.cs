@@ -8,6 +8,10 @@ namespace PriviRex
     {
         [Tooltip("Delay between copying of reflection probe RenderTexture to CubeMap, lower value is slower.")]
         public int cubemapCopyDelay = 10;
+        /// <summary>
+        /// The probes' resolution, from the reflection quality setting.
+        /// </summary>
+        public static int PROBE_RESOLUTION = 128;
         [HideInInspector]
         public Cubemap cubemap;
 
@@ -29,6 +33,7 @@ namespace PriviRex
 
         private void Update()
         {
+            probe.resolution = PROBE_RESOLUTION;
             RenderTexture rt = probe.realtimeTexture;
             // The counter only advances while the probe has a texture. A copy happens every
             // cubemapCopyDelay + 1 frames.
