@@ -30,6 +30,7 @@ public class Host
         Scenes.Register(this);
         SceneManager.LoadScene(0);
         Engine.Step(Frame);
+        Engine.Step(Frame);
     }
 
     static Resolution Res(int width, int height, int refreshRate) => new Resolution { width = width, height = height, refreshRate = refreshRate };
