@@ -11,6 +11,7 @@ using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 public class Host
 {
@@ -20,6 +21,8 @@ public class Host
 
     public Host(string dataPath)
     {
+        // Seeded, so that the same commands play the same game.
+        Random.InitState(1);
         Application.persistentDataPath = dataPath;
         Application.quitting += () => quit = true;
         Screen.resolutions = new[] { Res(1280, 720, 60), Res(1280, 720, 144), Res(1920, 1080, 60), Res(1920, 1080, 144), Res(2560, 1440, 60) };

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The bug's own crawling along its facing while enabled, its legs stepping as it goes.
+/// The bug's own crawling on the ground while enabled, its legs stepping as it goes.
 /// </summary>
 public class Spider : MonoBehaviour {
 
@@ -9,12 +9,23 @@ public class Spider : MonoBehaviour {
   public float stepRate = 8f;
   public Transform[] legs;
 
+  public LayerMask groundMask = ~0;
+
   private float animationTime;
 
+  /// <summary>
+  /// Lands upright on what lies below, facing a random way.
+  /// </summary>
+  private void OnEnable() {
+    RaycastHit hit;
+    if (Physics.Raycast(transform.position, Vector3.down, out hit, 100f, groundMask)) {
+      transform.position += Vector3.down * hit.distance;
+    }
+    transform.rotation = Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
+  }
+
   private void Update() {
-    Vector3 f = transform.forward;
-    f.y = 0f;
-    transform.localPosition += f.normalized * (crawlSpeed * Time.deltaTime);
+    transform.localPosition += transform.forward * (crawlSpeed * Time.deltaTime);
     animationTime += Time.deltaTime * stepRate;
     Animate(animationTime);
   }

@@ -134,10 +134,11 @@ namespace UnityEngine
         public static float HalfToFloat(ushort bits) => (float)BitConverter.UInt16BitsToHalf(bits);
     }
 
-    /// <summary>Seeded, so a run repeats itself.</summary>
     public static class Random
     {
-        static readonly System.Random random = new System.Random(1);
+        static System.Random random = new System.Random();
+
+        public static void InitState(int seed) { random = new System.Random(seed); }
 
         public static float value => (float)random.NextDouble();
         public static float Range(float min, float max) => min + (max - min) * value;
