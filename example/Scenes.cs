@@ -124,7 +124,7 @@ public static class Scenes
 
         var cam = Node("camera", body, 0f, 0.6f, 0f);
         cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
+        cam.AddComponent<Camera>().backgroundColor = new Color(0.25f, 0.25f, 0.25f);
         cam.AddComponent<AudioListener>();
         cam.AddComponent<MainAudioListener>();
         cam.AddComponent<LookInput>().lookAction = Ref("look");

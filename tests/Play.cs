@@ -18,8 +18,6 @@ static class Play
         Player.loadedSave = -2;
         Player.respawning = false;
         Time.timeScale = 1f;
-        SystemInfo.supportsAsyncGPUReadback = true;
-        SystemInfo.renderTextureFormats.Add(RenderTextureFormat.ARGBFloat);
         AudioSource.played.Clear();
         return new Host(dir ?? Directory.CreateTempSubdirectory().FullName);
     }
