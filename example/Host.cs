@@ -29,7 +29,7 @@ public class Host
         Screen.currentResolution = Screen.resolutions[2];
         var asset = ScriptableObject.CreateInstance<InputActionAsset>();
         foreach (var (name, key) in new[] { ("move", "WASD"), ("look", "Mouse"), ("interact", "E"), ("pause", "Esc") })
-            actions[name] = new InputAction(asset, name, key);
+            actions[name] = new InputAction(asset, key);
         Scenes.Register(this);
         SceneManager.LoadScene(0);
         Engine.Step(Frame);

@@ -10,17 +10,15 @@ namespace UnityEngine.InputSystem
 
     public class InputAction
     {
-        public readonly string name;
         public readonly InputActionAsset asset;
         readonly string key;
 
         /// <summary>Set by the host: a pressed button reads 1 on x, a stick or a mouse both axes.</summary>
         public Vector2 value;
 
-        public InputAction(InputActionAsset asset, string name, string key)
+        public InputAction(InputActionAsset asset, string key)
         {
             this.asset = asset;
-            this.name = name;
             this.key = key;
         }
 

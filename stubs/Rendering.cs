@@ -9,7 +9,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+    public enum CameraClearFlags { Skybox = 1 }
     public enum ColorSpace { Gamma, Linear }
     public enum TextureFormat { RGBA32, RGBAHalf }
     public enum RenderTextureFormat { ARGBHalf, ARGBFloat }
