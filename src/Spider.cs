@@ -8,7 +8,6 @@ public class Spider : MonoBehaviour {
   public float crawlSpeed = 0.5f;
   public float stepRate = 8f;
   public Transform[] legs;
-
   public LayerMask groundMask = ~0;
 
   private float animationTime;
