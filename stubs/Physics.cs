@@ -1,6 +1,8 @@
 // Plain stand-in for the Unity engine's physics: gravity, rigidbodies moved by their velocity, box
 // colliders, raycasts and the enter messages. Bodies pass through each other; nothing is resolved.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -58,15 +60,7 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         static readonly HashSet<(BoxCollider, BoxCollider)> touching = new HashSet<(BoxCollider, BoxCollider)>();
 
-        static List<BoxCollider> Colliders()
-        {
-            var list = new List<BoxCollider>();
-            foreach (var go in GameObject.all)
-                if (go.activeInHierarchy)
-                    foreach (var c in go.GetComponents<BoxCollider>())
-                        if (c.enabled) list.Add(c);
-            return list;
-        }
+        static List<BoxCollider> Colliders() => Array.FindAll(Object.FindObjectsOfType<BoxCollider>(), c => c.enabled).ToList();
 
         /// <summary>
         /// The nearest box in the mask that the ray enters within maxDistance. As in the engine, a box
@@ -107,14 +101,13 @@ namespace UnityEngine
         internal static void Simulate()
         {
             float dt = Time.deltaTime;
-            foreach (var go in GameObject.all.ToArray())
+            foreach (var rb in Object.FindObjectsOfType<Rigidbody>())
             {
-                var rb = go.GetComponent<Rigidbody>();
-                if (rb == null || rb.isKinematic || !go.activeInHierarchy) continue;
+                if (rb.isKinematic) continue;
                 if (rb.useGravity) rb.velocity += gravity * dt;
-                go.transform.position += rb.velocity * dt;
+                rb.transform.position += rb.velocity * dt;
                 if (rb.constraints == RigidbodyConstraints.None)
-                    go.transform.rotation = Quaternion.Euler(rb.angularVelocity * (Mathf.Rad2Deg * dt)) * go.transform.rotation;
+                    rb.transform.rotation = Quaternion.Euler(rb.angularVelocity * (Mathf.Rad2Deg * dt)) * rb.transform.rotation;
             }
 
             var colliders = Colliders();

@@ -17,18 +17,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         /// <summary>The first enabled camera tagged MainCamera.</summary>
-        public static Camera main
-        {
-            get
-            {
-                foreach (var go in GameObject.all)
-                {
-                    var c = go.GetComponent<Camera>();
-                    if (c != null && c.enabled && go.activeInHierarchy && go.CompareTag("MainCamera")) return c;
-                }
-                return null;
-            }
-        }
+        public static Camera main => Array.Find(FindObjectsOfType<Camera>(), c => c.enabled && c.CompareTag("MainCamera"));
 
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor;
