@@ -42,6 +42,10 @@ Time.timeScale = 1f;
 }
 
 public void OnUnstuckClick() {
+if (Player.loadedSave < 0) {
+SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
+return;
+}
 // Flags Player.Awake to restore the loaded save's position and health after the load.
 Player.respawning = true;
 SceneManager.LoadScene(Save.Data.saves[Player.loadedSave].scene);

@@ -124,7 +124,7 @@ movement.enabled = !anime;
 }
 
 public void Die() {
-if (loadedSave == -2) {
+if (loadedSave < 0) {
 SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
 return;
 }
@@ -242,7 +242,7 @@ StartCoroutine(fallInSinkholeAnimation());
 
 private IEnumerator fallInSinkholeAnimation() {
 // Detaches the held item, keeping its world pose, before falling.
-holding.transform.SetParent(null, true);
+if (holding != null) holding.transform.SetParent(null, true);
 yield return new WaitForSeconds(0.5f);
 overlayImage.color = new Color(0f, 0f, 0f, 0f);
 overlayImage.gameObject.SetActive(true);

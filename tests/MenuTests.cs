@@ -93,9 +93,12 @@ public class MenuTests
     public void PauseMenuResumesOpensOptionsUnstucksAndQuits()
     {
         var host = Play.Level();
+        host.Walk(1, 0.5f);
+        host.Do("press pause", "release pause", "call OnUnstuckClick");
+        Assert.Equal(0f, Play.Body.z);
         host.Run("call SavePoint start");
         host.Walk(1, 0.5f);
-        host.Do("press pause", "release pause");
+        host.Do("wait 0.5", "press pause", "release pause");
         Assert.Contains("resolution", host.Run("call OnOptionsClick"));
         Assert.Contains("\"resume\"", host.Run("call OnOptionsBack"));
         Assert.DoesNotContain("\"resume\"", host.Run("call OnResumeClick"));

@@ -10,7 +10,6 @@ public class PlayerTests
     public void DamageHidesHeartsAndDeathReloadsTheScene()
     {
         var host = Play.Level();
-        Player.loadedSave = -2;
         var first = Player.player;
         Assert.Contains("hearts 5", host.Status());
         Assert.NotEqual(Play.Find<Image>("heart").transform.localScale.x, Play.Find<Image>("heart(Clone)").transform.localScale.x);
@@ -69,6 +68,9 @@ public class PlayerTests
     public void SinkholeDropsTheHeldItemFadesAndLoadsTheRocks()
     {
         var host = Play.Level();
+        host.Run("call FallInSinkhole");
+        Assert.StartsWith("[2 Sinkhole]", host.Run("wait 1.1"));
+        host = Play.Level();
         host.Turn(3);
         host.Do("press interact", "release interact");
         var lantern = Player.player.holding;

@@ -149,11 +149,11 @@ namespace PriviRex
 
         public void Lock()
         {
-            // Spins on a plain read and only retries the compare-exchange once the flag looks
+            // Spins on a volatile read and only retries the compare-exchange once the flag looks
             // free.
             while (Interlocked.CompareExchange(ref locked, 1, 0) == 1)
             {
-                while (locked == 1) ;
+                while (Volatile.Read(ref locked) == 1) ;
             }
         }
 
@@ -161,7 +161,7 @@ namespace PriviRex
         {
             while (Interlocked.CompareExchange(ref locked, 1, 0) == 1)
             {
-                while (locked == 1)
+                while (Volatile.Read(ref locked) == 1)
                 {
                     if (timeout-- < 0)
                     {
@@ -175,7 +175,7 @@ namespace PriviRex
 
         public void Unlock()
         {
-            locked = 0;
+            Volatile.Write(ref locked, 0);
         }
     }
 
