@@ -88,11 +88,10 @@ player = null;
 }
 
 void Update() {
-float pa = pause.action.ReadValue<float>();
 // Uses real time because the pause menu sets timeScale to 0; presses are half a second apart at
 // least.
-if (pa > 0.5f && Time.realtimeSinceStartup - lastPauseTrigger > 0.5f) {
-pauseMenu.gameObject.SetActive(!pauseMenu.gameObject.activeSelf);
+if (pause.action.ReadValue<float>() > 0.5f && Time.realtimeSinceStartup - lastPauseTrigger > 0.5f) {
+pauseMenu.SetActive(!pauseMenu.activeSelf);
 lastPauseTrigger = Time.realtimeSinceStartup;
 }
 
@@ -118,9 +117,9 @@ bloodSplat.gameObject.SetActive(false);
 }
 }
 
-public void ToggleAnimating(bool anime) {
-animating = anime;
-movement.enabled = !anime;
+public void ToggleAnimating(bool animate) {
+animating = animate;
+movement.enabled = !animate;
 }
 
 public void Die() {
