@@ -52,14 +52,12 @@ namespace PriviRex
 			if (BitConverter.IsLittleEndian)
 			{
 				var binary = (uint)((src[offset++] << 0) | (src[offset++] << 8) | (src[offset++] << 16) | (src[offset++] << 24));
-				var converter = new BinaryFloat(binary);
-				return converter.value;
+				return new BinaryFloat(binary).value;
 			}
 			else
 			{
 				var binary = (uint)((src[offset++] << 24) | (src[offset++] << 16) | (src[offset++] << 8) | (src[offset++] << 0));
-				var converter = new BinaryFloat(binary);
-				return converter.value;
+				return new BinaryFloat(binary).value;
 			}
 		}
 		public static double Double(byte[] src, int offset)
@@ -67,14 +65,12 @@ namespace PriviRex
 			if (BitConverter.IsLittleEndian)
 			{
 				var binary = ((ulong)src[offset++] << 0) | ((ulong)src[offset++] << 8) | ((ulong)src[offset++] << 16) | ((ulong)src[offset++] << 24) | ((ulong)src[offset++] << 32) | ((ulong)src[offset++] << 40) | ((ulong)src[offset++] << 48) | ((ulong)src[offset++] << 56);
-				var converter = new BinaryDouble(binary);
-				return converter.value;
+				return new BinaryDouble(binary).value;
 			}
 			else
 			{
 				var binary = ((ulong)src[offset++] << 56) | ((ulong)src[offset++] << 48) | ((ulong)src[offset++] << 40) | ((ulong)src[offset++] << 32) | ((ulong)src[offset++] << 24) | ((ulong)src[offset++] << 16) | ((ulong)src[offset++] << 8) | ((ulong)src[offset++] << 0);
-				var converter = new BinaryDouble(binary);
-				return converter.value;
+				return new BinaryDouble(binary).value;
 			}
 		}
 	}
